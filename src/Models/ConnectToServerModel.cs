@@ -180,7 +180,7 @@ namespace GarsaTec.Models
                     // Listeners get a result for every attempt, including blank input and failed
                     // logins, because this runs in the finally block. ConnectionParameters stays
                     // null unless the login succeeded.
-                    OnConnetionComplete(new HostInformation { HostName = hostName, ConnectionParameters = info, Status = result ? ConnectionStatus.Success : ConnectionStatus.Fail });
+                    OnConnetionComplete(new HostInformation { HostName = hostName, ConnectionParameters = info, Status = result ? ConnectionStatus.Connected : ConnectionStatus.Failed });
                 }
             }
             return result;
@@ -273,7 +273,7 @@ namespace GarsaTec.Models
                             ServerName = hostName
                         };
                     }
-                    OnConnetionComplete(new HostInformation { HostName = hostName, ConnectionParameters = info, Status = result ? ConnectionStatus.Success : ConnectionStatus.Fail });
+                    OnConnetionComplete(new HostInformation { HostName = hostName, ConnectionParameters = info, Status = result ? ConnectionStatus.Connected : ConnectionStatus.Failed });
                 }
             }
             return result;

@@ -36,7 +36,7 @@ namespace GarsaTec.Models
                     connection.Password = hostInfo.Password.ConvertToUnsecureString();
                 }
 
-                if (hostInfo.AuthType == GarsaTec.Helper.EnumClass.ServerAuthentication.WindowsAuthentication)
+                if (hostInfo.AuthType == AuthenticationType.Windows)
                     connection.IntegratedSecurity = true;
                 else
                     connection.IntegratedSecurity = false;
@@ -248,7 +248,7 @@ namespace GarsaTec.Models
                         connection.Password = hostInfo.Password.ConvertToUnsecureString();
                     }
 
-                    if (hostInfo.AuthType == GarsaTec.Helper.EnumClass.ServerAuthentication.WindowsAuthentication)
+                    if (hostInfo.AuthType == AuthenticationType.Windows)
                         connection.IntegratedSecurity = true;
                     else
                         connection.IntegratedSecurity = false;
@@ -331,7 +331,7 @@ namespace GarsaTec.Models
                         connection.Password = hostInfo.Password.ConvertToUnsecureString();
                     }
 
-                    if (hostInfo.AuthType == GarsaTec.Helper.EnumClass.ServerAuthentication.WindowsAuthentication)
+                    if (hostInfo.AuthType == AuthenticationType.Windows)
                         connection.IntegratedSecurity = true;
                     else
                         connection.IntegratedSecurity = false;
@@ -442,7 +442,7 @@ namespace GarsaTec.Models
                         connection.Password = hostInfo.Password.ConvertToUnsecureString();
                     }
 
-                    if (hostInfo.AuthType == GarsaTec.Helper.EnumClass.ServerAuthentication.WindowsAuthentication)
+                    if (hostInfo.AuthType == AuthenticationType.Windows)
                         connection.IntegratedSecurity = true;
                     else
                         connection.IntegratedSecurity = false;
@@ -552,7 +552,7 @@ namespace GarsaTec.Models
                         connection.Password = hostInfo.Password.ConvertToUnsecureString();
                     }
 
-                    if (hostInfo.AuthType == GarsaTec.Helper.EnumClass.ServerAuthentication.WindowsAuthentication)
+                    if (hostInfo.AuthType == AuthenticationType.Windows)
                         connection.IntegratedSecurity = true;
                     else
                         connection.IntegratedSecurity = false;
@@ -654,7 +654,7 @@ namespace GarsaTec.Models
                         connection.Password = hostInfo.Password.ConvertToUnsecureString();
                     }
 
-                    if (hostInfo.AuthType == GarsaTec.Helper.EnumClass.ServerAuthentication.WindowsAuthentication)
+                    if (hostInfo.AuthType == AuthenticationType.Windows)
                         connection.IntegratedSecurity = true;
                     else
                         connection.IntegratedSecurity = false;
@@ -772,7 +772,7 @@ namespace GarsaTec.Models
                         connection.Password = hostInfo.Password.ConvertToUnsecureString();
                     }
 
-                    if (hostInfo.AuthType == GarsaTec.Helper.EnumClass.ServerAuthentication.WindowsAuthentication)
+                    if (hostInfo.AuthType == AuthenticationType.Windows)
                         connection.IntegratedSecurity = true;
                     else
                         connection.IntegratedSecurity = false;

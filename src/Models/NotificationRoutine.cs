@@ -61,13 +61,13 @@ namespace GarsaTec.Models
                 // check.
                 if (OnUpdateReceived != null)
                 {
-                    // ResourcesPage maps to ResourcesTab and LevelUpPage to LevelUpTab. Any other
-                    // key maps to WhatsNewTab.
+                    // ResourcesPage maps to Resources and LevelUpPage to LevelUp. Any other key
+                    // maps to MoreFreeTools.
                     OnUpdateReceived(bNotify, isFirstRun,key == DynamicServerPageKeysEnum.ResourcesPage
-                        ? MainTabs.ResourcesTab
+                        ? MainTabs.Resources
                         : key == DynamicServerPageKeysEnum.LevelUpPage
-                            ? MainTabs.LevelUpTab
-                            : MainTabs.WhatsNewTab);
+                            ? MainTabs.LevelUp
+                            : MainTabs.MoreFreeTools);
                 }               
             }
             catch (Exception ex)

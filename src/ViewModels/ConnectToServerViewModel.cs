@@ -375,14 +375,14 @@ namespace GarsaTec.ViewModels
             {
                 _bConnect = _connectToServerModel.Connect(UserName, Password, EnteredHostName,
                                                           AuthenticationTypeSelected.Contains("SQL")
-                                                              ? AuthenticationType.SqlServerAuthentication
-                                                              : AuthenticationType.WindowsAuthentication);
+                                                              ? AuthenticationType.SQLServer
+                                                              : AuthenticationType.Windows);
             }
             else
             {
                 _bConnect = _connectToServerModel.Connect(EnteredHostName, AuthenticationTypeSelected.Contains("SQL")
-                    ? AuthenticationType.SqlServerAuthentication
-                    : AuthenticationType.WindowsAuthentication);
+                    ? AuthenticationType.SQLServer
+                    : AuthenticationType.Windows);
             }           
         }
 
