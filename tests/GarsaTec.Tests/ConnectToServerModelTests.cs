@@ -1,0 +1,89 @@
+using System;
+using GarsaTec.Exceptions;
+using GarsaTec.Helper;
+using GarsaTec.Interfaces.Models;
+using GarsaTec.Models;
+using Xunit;
+
+namespace GarsaTec.Tests
+{
+    /// <summary>
+    /// J2 against the SQL Server stand-in that test.sh starts on localhost.
+    /// </summary>
+    public class ConnectToServerModelTests
+    {
+        private readonly IConnectToServerModel _model;
+
+        public ConnectToServerModelTests()
+        {
+            MelretroAppContainer.RegisterTypes();
+            _model = MelretroAppContainer.ResolveInstance(typeof(IConnectToServerModel)) as IConnectToServerModel;
+        }
+
+        [Fact]
+        public void SqlLoginConnectsAndReportsTheConnection()
+        {
+            HostInformation reported = null;
+            ConnectionCompleteEventHandler handler = info => reported = info;
+            _model.OnConnetionComplete += handler;
+            try
+            {
+                Assert.True(_model.Connect("memcheck", "M3mCheck!", "localhost", AuthenticationType.SQLServer));
+            }
+            finally
+            {
+                _model.OnConnetionComplete -= handler;
+            }
+
+            Assert.Equal(ConnectionStatus.Connected, reported.Status);
+            Assert.Equal("localhost", reported.ConnectionParameters.ServerName);
+            Assert.Equal("memcheck", reported.ConnectionParameters.UserName);
+            Assert.Equal(AuthenticationType.SQLServer, reported.ConnectionParameters.AuthType);
+            Assert.Equal("M3mCheck!", reported.ConnectionParameters.Password.ConvertToUnsecureString());
+        }
+
+        [Fact]
+        public void WrongPasswordThrowsTheServersLoginMessageAndReportsFailure()
+        {
+            HostInformation reported = null;
+            ConnectionCompleteEventHandler handler = info => reported = info;
+            _model.OnConnetionComplete += handler;
+            try
+            {
+                ConnectToServerException exception = Assert.Throws<ConnectToServerException>(
+                    () => _model.Connect("memcheck", "wrong", "localhost", AuthenticationType.SQLServer));
+                Assert.Contains("HostName:localhost UserName:memcheck", exception.Message);
+                Assert.Contains("Login failed for user 'memcheck'.", exception.InnerException.Message);
+            }
+            finally
+            {
+                _model.OnConnetionComplete -= handler;
+            }
+
+            Assert.Equal(ConnectionStatus.Failed, reported.Status);
+            Assert.Null(reported.ConnectionParameters);
+        }
+
+        [Fact]
+        public void EmptyPasswordOrHostReturnsFalseWithoutConnectingAndStillReportsFailure()
+        {
+            HostInformation reported = null;
+            ConnectionCompleteEventHandler handler = info => reported = info;
+            _model.OnConnetionComplete += handler;
+            try
+            {
+                // No server answers on this port, so reaching it would throw instead.
+                Assert.False(_model.Connect("memcheck", "", "localhost,1", AuthenticationType.SQLServer));
+                Assert.Equal(ConnectionStatus.Failed, reported.Status);
+
+                reported = null;
+                Assert.False(_model.Connect("", AuthenticationType.SQLServer));
+                Assert.Equal(ConnectionStatus.Failed, reported.Status);
+            }
+            finally
+            {
+                _model.OnConnetionComplete -= handler;
+            }
+        }
+    }
+}
