@@ -34,6 +34,9 @@ sqlserver=stubs/SqlServer/bin/Debug/net10.0
 start 1433 dotnet $sqlserver/SqlServerStandIn.dll 1433 $sqlserver/server.sql
 start 14330 dotnet $sqlserver/SqlServerStandIn.dll 14330 $sqlserver/older-server.sql
 
+# The maker's web pages: stand-in pages served on this machine, at the addresses in src/App.config.
+start 8765 python3 -m http.server --bind 127.0.0.1 8765 --directory stubs/pages
+
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
     tests/GarsaTec.Tests/bin/Debug/net48/GarsaTec.Tests.dll

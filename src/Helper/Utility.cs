@@ -4,7 +4,8 @@ using System.Configuration;
 namespace GarsaTec.Helper
 {
     /// <summary>
-    /// Reads and writes the appSettings of the running program's own config file
+    /// Reads and writes the appSettings of the running program's own config file. The file is
+    /// read afresh each time, so a value written is read back at once and at the next start.
     /// </summary>
     public static class Utility
     {
@@ -13,20 +14,16 @@ namespace GarsaTec.Helper
         /// </summary>
         public static string ReadFromConfig(string key)
         {
-            return ConfigurationManager.AppSettings[key];
+            KeyValueConfigurationElement setting = OpenConfig().AppSettings.Settings[key];
+            return setting == null ? null : setting.Value;
         }
 
         /// <summary>
-        /// Stores the value under the key and saves the config file, so it is there at the next
-        /// start
+        /// Stores the value under the key and saves the config file
         /// </summary>
         public static void WriteToConfig(string key, string value)
         {
-            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap
-            {
-                ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile
-            };
-            Configuration config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
+            Configuration config = OpenConfig();
             if (config.AppSettings.Settings[key] == null)
             {
                 config.AppSettings.Settings.Add(key, value);
@@ -36,7 +33,15 @@ namespace GarsaTec.Helper
                 config.AppSettings.Settings[key].Value = value;
             }
             config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
+        }
+
+        private static Configuration OpenConfig()
+        {
+            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap
+            {
+                ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile
+            };
+            return ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
         }
     }
 }

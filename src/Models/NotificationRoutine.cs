@@ -184,8 +184,9 @@ namespace GarsaTec.Models
             }
             catch (Exception exception)
             {
-                // On any failure DateTime.MinValue is returned, and the caller still compares it.
-                _log.Error(exception.Message, exception.StackTrace);
+                // A page without a readable date has nothing to compare, so the failure goes on to
+                // CheckWithServerWebPage, which logs it and reports no new content.
+                throw;
             }
 
             return dateContent;
