@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Interop;
 using GarsaTec.Helper;
 using GarsaTec.Interfaces.ViewModels;
 using GarsaTec.Interfaces.Views;
@@ -36,6 +37,9 @@ namespace GarsaTec
             // caption to drag. The grid's Transparent background makes its empty area receive
             // mouse input.
             melretroTitle.MouseLeftButtonDown += (sender, args) => this.DragMove();
+            // WndProc receives the window's messages once the handle exists, so a second start's
+            // WM_SHOWFIRSTINSTANCE reaches it.
+            this.SourceInitialized += (sender, args) => HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(WndProc);
             // The height is capped at the primary screen's maximized height. Window_SizeChanged
             // compares against this same value, so reaching the cap is what flips the state to
             // Maximized.

@@ -60,11 +60,14 @@ namespace GarsaTec.Helper
 
             // View models
             Register(typeof(IConnectToServerViewModel), () => new ConnectToServerViewModel());
+            Register(typeof(IMainWindowViewModel), () => new MainWindowViewModel());
 
             // Views
             Register(typeof(IMainWindowView), () => new MainWindow());
             Register(typeof(IDashboardView), () => new Dashboard());
             Register(typeof(ILevelUpView), () => new LevelUp());
+            Register(typeof(IResourcesView), () => new Resources());
+            Register(typeof(IMoreFreeToolsView), () => new MoreFreeTools());
         }
 
         /// <summary>

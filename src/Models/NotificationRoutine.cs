@@ -182,7 +182,7 @@ namespace GarsaTec.Models
                     }
                 }
             }
-            catch (Exception exception)
+            catch (Exception)
             {
                 // A page without a readable date has nothing to compare, so the failure goes on to
                 // CheckWithServerWebPage, which logs it and reports no new content.
