@@ -61,6 +61,7 @@ namespace GarsaTec.Helper
             // View models
             Register(typeof(IConnectToServerViewModel), () => new ConnectToServerViewModel());
             Register(typeof(IMainWindowViewModel), () => new MainWindowViewModel());
+            Register(typeof(IMelretroMessageBoxViewModel), () => new MelretroMessageBoxViewModel());
 
             // Views
             Register(typeof(IMainWindowView), () => new MainWindow());
@@ -68,6 +69,8 @@ namespace GarsaTec.Helper
             Register(typeof(ILevelUpView), () => new LevelUp());
             Register(typeof(IResourcesView), () => new Resources());
             Register(typeof(IMoreFreeToolsView), () => new MoreFreeTools());
+            Register(typeof(IConnectToServer), () => new ConnectToServer());
+            Register(typeof(IMelretroMessageBox), () => new MelretroMessageBox());
         }
 
         /// <summary>

@@ -54,6 +54,11 @@ namespace GarsaTec.ViewModels
         //for holding the previous user , when user toggles between SQL Server Authentication and its reverse
         private string _previousUser;
 
+        // Settings that keep a remembered login (never its password)
+        private const string RememberedHostNameKey = "RememberedHostName";
+        private const string RememberedAuthenticationTypeKey = "RememberedAuthenticationType";
+        private const string RememberedUserNameKey = "RememberedUserName";
+
         #endregion Data Members
 
         #region Constructor
@@ -83,6 +88,17 @@ namespace GarsaTec.ViewModels
 
             //For loading the host names
             LoadHostNames();
+
+            // A remembered login is taken back after the load has set its prompt, so the prompt is
+            // cleared by the remembered host.
+            string rememberedHostName = Utility.ReadFromConfig(RememberedHostNameKey);
+            if (!string.IsNullOrEmpty(rememberedHostName))
+            {
+                AuthenticationTypeSelected = Utility.ReadFromConfig(RememberedAuthenticationTypeKey);
+                UserName = Utility.ReadFromConfig(RememberedUserNameKey);
+                EnteredHostName = rememberedHostName;
+                IsRemember = true;
+            }
         }
 
         #endregion Constructor
@@ -384,6 +400,22 @@ namespace GarsaTec.ViewModels
                     ? AuthenticationType.SQLServer
                     : AuthenticationType.Windows);
             }           
+
+            if (_bConnect)
+            {
+                RememberLogin();
+            }
+        }
+
+        /// <summary>
+        /// With Remember checked, the host, authentication type and user name of a successful
+        /// connect are kept in the settings; without it they are removed. The password never is.
+        /// </summary>
+        private void RememberLogin()
+        {
+            Utility.WriteToConfig(RememberedHostNameKey, IsRemember ? EnteredHostName : string.Empty);
+            Utility.WriteToConfig(RememberedAuthenticationTypeKey, IsRemember ? AuthenticationTypeSelected : string.Empty);
+            Utility.WriteToConfig(RememberedUserNameKey, IsRemember ? UserName : string.Empty);
         }
 
         /// <summary>
