@@ -61,6 +61,7 @@ namespace GarsaTec.Helper
             // View models
             Register(typeof(IConnectToServerViewModel), () => new ConnectToServerViewModel());
             Register(typeof(IMainWindowViewModel), () => new MainWindowViewModel());
+            Register(typeof(IDashboardViewModel), () => new DashboardViewModel());
             Register(typeof(IMelretroMessageBoxViewModel), () => new MelretroMessageBoxViewModel());
 
             // Views
