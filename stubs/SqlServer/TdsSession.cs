@@ -214,7 +214,7 @@ namespace SqlServerStandIn
             MemoryStream response = new MemoryStream();
             response.Write(Token.EnvChange(1, database, "master"));
             response.Write(Token.EnvChangeCollation());
-            response.Write(Token.LoginAck(ServerName));
+            response.Write(Token.LoginAck());
             response.Write(Token.EnvChange(4, _packetSize.ToString(), "4096"));
             response.Write(Token.Done(0xFD, 0, 0, 0));
             Send(response.ToArray());

@@ -53,7 +53,7 @@ namespace SqlServerStandIn
         /// <summary>
         /// LOGINACK for TDS 7.4 from server version 13.0.
         /// </summary>
-        public static byte[] LoginAck(string serverName)
+        public static byte[] LoginAck()
         {
             return WithLength(0xAD, w =>
             {
