@@ -20,21 +20,32 @@ namespace GarsaTec.Tests
             _model = MelretroAppContainer.ResolveInstance(typeof(IConnectToServerModel)) as IConnectToServerModel;
         }
 
-        [Fact]
-        public void SqlLoginConnectsAndReportsTheConnection()
+        /// <summary>
+        /// Runs the connect and returns what it reported to OnConnetionComplete.
+        /// </summary>
+        private HostInformation ReportOf(Action connect)
         {
             HostInformation reported = null;
             ConnectionCompleteEventHandler handler = info => reported = info;
             _model.OnConnetionComplete += handler;
             try
             {
-                Assert.True(_model.Connect("memcheck", "M3mCheck!", "localhost", AuthenticationType.SQLServer));
+                connect();
             }
             finally
             {
                 _model.OnConnetionComplete -= handler;
             }
+            return reported;
+        }
 
+        [Fact]
+        public void SqlLoginConnectsAndReportsTheConnection()
+        {
+            bool connected = false;
+            HostInformation reported = ReportOf(() => connected = _model.Connect("memcheck", "M3mCheck!", "localhost", AuthenticationType.SQLServer));
+
+            Assert.True(connected);
             Assert.Equal(ConnectionStatus.Connected, reported.Status);
             Assert.Equal("localhost", reported.ConnectionParameters.ServerName);
             Assert.Equal("memcheck", reported.ConnectionParameters.UserName);
@@ -45,21 +56,12 @@ namespace GarsaTec.Tests
         [Fact]
         public void WrongPasswordThrowsTheServersLoginMessageAndReportsFailure()
         {
-            HostInformation reported = null;
-            ConnectionCompleteEventHandler handler = info => reported = info;
-            _model.OnConnetionComplete += handler;
-            try
-            {
-                ConnectToServerException exception = Assert.Throws<ConnectToServerException>(
-                    () => _model.Connect("memcheck", "wrong", "localhost", AuthenticationType.SQLServer));
-                Assert.Contains("HostName:localhost UserName:memcheck", exception.Message);
-                Assert.Contains("Login failed for user 'memcheck'.", exception.InnerException.Message);
-            }
-            finally
-            {
-                _model.OnConnetionComplete -= handler;
-            }
+            ConnectToServerException exception = null;
+            HostInformation reported = ReportOf(() => exception = Assert.Throws<ConnectToServerException>(
+                () => _model.Connect("memcheck", "wrong", "localhost", AuthenticationType.SQLServer)));
 
+            Assert.Contains("HostName:localhost UserName:memcheck", exception.Message);
+            Assert.Contains("Login failed for user 'memcheck'.", exception.InnerException.Message);
             Assert.Equal(ConnectionStatus.Failed, reported.Status);
             Assert.Null(reported.ConnectionParameters);
         }
@@ -67,23 +69,16 @@ namespace GarsaTec.Tests
         [Fact]
         public void EmptyPasswordOrHostReturnsFalseWithoutConnectingAndStillReportsFailure()
         {
-            HostInformation reported = null;
-            ConnectionCompleteEventHandler handler = info => reported = info;
-            _model.OnConnetionComplete += handler;
-            try
-            {
-                // No server answers on this port, so reaching it would throw instead.
-                Assert.False(_model.Connect("memcheck", "", "localhost,1", AuthenticationType.SQLServer));
-                Assert.Equal(ConnectionStatus.Failed, reported.Status);
+            bool connected = true;
+            // No server answers on this port, so reaching it would throw instead.
+            HostInformation reported = ReportOf(() => connected = _model.Connect("memcheck", "", "localhost,1", AuthenticationType.SQLServer));
+            Assert.False(connected);
+            Assert.Equal(ConnectionStatus.Failed, reported.Status);
 
-                reported = null;
-                Assert.False(_model.Connect("", AuthenticationType.SQLServer));
-                Assert.Equal(ConnectionStatus.Failed, reported.Status);
-            }
-            finally
-            {
-                _model.OnConnetionComplete -= handler;
-            }
+            connected = true;
+            reported = ReportOf(() => connected = _model.Connect("", AuthenticationType.SQLServer));
+            Assert.False(connected);
+            Assert.Equal(ConnectionStatus.Failed, reported.Status);
         }
     }
 }
