@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Input;
 using GarsaTec.Helper;
 using GarsaTec.Interfaces.Models;
@@ -269,8 +270,11 @@ namespace GarsaTec.ViewModels
             catch (Exception)
             {
                 // The error was logged by the DatabaseException that carried it.
-                IMelretroMessageBox messageBox = MelretroAppContainer.ResolveInstance(typeof(IMelretroMessageBox)) as IMelretroMessageBox;
-                messageBox.ShowWindow(string.Format("The server {0} does not support memory-optimized tables.", hostInformation.HostName), MelretroMessageBoxIcon.Warning);
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    IMelretroMessageBox messageBox = MelretroAppContainer.ResolveInstance(typeof(IMelretroMessageBox)) as IMelretroMessageBox;
+                    messageBox.ShowWindow(string.Format("The server {0} does not support memory-optimized tables.", hostInformation.HostName), MelretroMessageBoxIcon.Warning);
+                });
             }
         }
 
