@@ -69,8 +69,8 @@ namespace GarsaTec.Models
                         dbInfo.Name = database["database_name"].ToString();
                         // GetDatabaseState returns entries of the form "name*state"; the trailing
                         // '*' in the prefix keeps a database named "Sales" from matching an entry
-                        // for "Sales2". If no entry matches, stateValue is null and the Split
-                        // below throws, which sends the whole listing to the catch block.
+                        // for "Sales2". If no entry matches, stateValue is null and the database is
+                        // listed without a state.
                         var stateValue = dbState.FirstOrDefault(x => x.StartsWith(dbInfo.Name + "*"));
                         // This call sets InitialCatalog on the shared builder as a side effect, so
                         // each later use of the builder targets the database checked last.
@@ -80,7 +80,7 @@ namespace GarsaTec.Models
                         // Split('*')[1] takes the text after the first '*', so a database name
                         // that itself contains '*' yields part of its own name here instead of the
                         // state.
-                        dbInfo.StateDescription = stateValue.Split('*')[1];
+                        dbInfo.StateDescription = stateValue?.Split('*')[1];
                         databaseList.Add(dbInfo);
                     }
                     #endregion Database list
@@ -711,7 +711,7 @@ namespace GarsaTec.Models
                                             // tables in the same way. If no user tables are found,
                                             // the table and index space fields stay null.
                                             var indexAllocatedValue = reader.GetSqlValue(4).ToDouble();
-                                            indexesAllocated = indexesAllocated + string.Format("{0:0.00}", indexAllocatedValue.ToString()).ToDouble();
+                                            indexesAllocated = indexesAllocated + string.Format("{0:0.00}", indexAllocatedValue).ToDouble();
                                             result.OptimizedIndexSpace = string.Format("{0:n}", indexesAllocated);
                                         }
                                     }

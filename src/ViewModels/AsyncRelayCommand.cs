@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.ExceptionServices;
 using System.Windows.Input;
 
 namespace GarsaTec.ViewModels
@@ -13,10 +14,10 @@ namespace GarsaTec.ViewModels
         /// <summary>
         /// The action runs on a BackgroundWorker thread. completed or error runs in
         /// RunWorkerCompleted, on the thread that called Execute when that thread has a
-        /// synchronization context.
+        /// synchronization context. After Cancel neither runs.
         /// </summary>
         private Predicate<object> _canExecute;
-        private BackgroundWorker _worker = new BackgroundWorker();
+        private BackgroundWorker _worker = new BackgroundWorker { WorkerSupportsCancellation = true };
         #endregion
 
         #region Constructor
@@ -28,13 +29,15 @@ namespace GarsaTec.ViewModels
                 CommandManager.InvalidateRequerySuggested();
                 // e.Result is never set here, so completed always receives null.
                 action(e.Argument);
+                // A Cancel made while the action ran marks the run cancelled.
+                e.Cancel = _worker.CancellationPending;
             };
 
             _worker.RunWorkerCompleted += (s, e) =>
             {
-                // Exactly one of completed and error runs. An exception thrown by action arrives
-                // as e.Error.
-                if (completed != null && e.Error == null)
+                // Unless cancelled, exactly one of completed and error runs. An exception thrown by
+                // action arrives as e.Error.
+                if (completed != null && e.Error == null && !e.Cancelled)
                     completed(e.Result);
 
                 if (error != null && e.Error != null)
@@ -42,6 +45,10 @@ namespace GarsaTec.ViewModels
 
                 // Requery once IsBusy is false, so bound controls re-enable.
                 CommandManager.InvalidateRequerySuggested();
+
+                // Without an error callback the exception is thrown again here, not swallowed.
+                if (error == null && e.Error != null)
+                    ExceptionDispatchInfo.Capture(e.Error).Throw();
             };
 
             _canExecute = canExecute;
@@ -55,7 +62,7 @@ namespace GarsaTec.ViewModels
         {
             if (_worker.IsBusy)
             {
-                _worker.Dispose();
+                _worker.CancelAsync();
             }
         }
 
