@@ -8,7 +8,7 @@ using Xunit;
 namespace GarsaTec.Tests
 {
     /// <summary>
-    /// J2 against the SQL Server stand-in that test.sh starts on localhost.
+    /// The connect, against the SQL Server stand-in that test.sh starts on localhost.
     /// </summary>
     public class ConnectToServerModelTests
     {

@@ -10,8 +10,9 @@ using Xunit;
 namespace GarsaTec.Tests
 {
     /// <summary>
-    /// J3, J4, J5 and J7 against the SQL Server stand-ins that test.sh starts: the figures come from
-    /// stubs/SqlServer/server.sql, the older server from older-server.sql.
+    /// The databases, table memory, index statistics and charts' figures, against the SQL Server
+    /// stand-ins that test.sh starts: the figures come from stubs/SqlServer/server.sql, the older
+    /// server from older-server.sql.
     /// </summary>
     public class DashboardModelTests
     {

@@ -9,8 +9,8 @@ using Xunit;
 namespace GarsaTec.Tests
 {
     /// <summary>
-    /// J10 against the stand-in pages that test.sh serves from stubs/pages, at the addresses in
-    /// src/App.config.
+    /// The new-content check, against the stand-in pages that test.sh serves from stubs/pages, at
+    /// the addresses in src/App.config.
     /// </summary>
     public class NotificationRoutineTests : IDisposable
     {
