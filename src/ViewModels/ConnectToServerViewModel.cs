@@ -254,11 +254,11 @@ namespace GarsaTec.ViewModels
             // After a failure the error is logged and shown, and the dialog hidden by
             // ConnectMachine is shown again.
             _log.Error(obj.Message,obj.StackTrace,obj);
-            var iderMessageBox = MelretroAppContainer.ResolveInstance(typeof (IMelretroMessageBox)) as IMelretroMessageBox;
+            var messageBox = MelretroAppContainer.ResolveInstance(typeof (IMelretroMessageBox)) as IMelretroMessageBox;
 
-            if (iderMessageBox != null)
+            if (messageBox != null)
             {
-                iderMessageBox.ShowWindow(obj.Message, MelretroMessageBoxIcon.Error);
+                messageBox.ShowWindow(obj.Message, MelretroMessageBoxIcon.Error);
             }
 
             _connectToServerHandler.ShowWindow();
