@@ -494,9 +494,9 @@ namespace GarsaTec.Models
                                             var averageChainLength = reader.GetSqlValue(5);
                                             // The average chain length is converted to an integer
                                             // before it is stored.
-                                            instance.AverageChange = averageChainLength.ToInt();
+                                            instance.AverageChainLength = averageChainLength.ToInt();
                                             var maximumChainLength = reader.GetSqlValue(6);
-                                            instance.MaximumChange = maximumChainLength.ToInt();
+                                            instance.MaximumChainLength = maximumChainLength.ToInt();
                                             result.Add(instance);
                                         }
                                     }

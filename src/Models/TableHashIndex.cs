@@ -24,15 +24,15 @@ namespace GarsaTec.Models
         /// EmptyBucketPercent has no formatted twin and is shown as the raw int.
         /// </summary>
         public int EmptyBucketPercent { get; set; }
-        public int AverageChange { get; set; }
-        public string AverageChangeString
+        public int AverageChainLength { get; set; }
+        public string AverageChainLengthString
         {
-            get { return string.Format("{0:n0}", AverageChange);}
+            get { return string.Format("{0:n0}", AverageChainLength);}
         }
-        public int MaximumChange { get; set; }    
-        public string MaximumChangeString
+        public int MaximumChainLength { get; set; }    
+        public string MaximumChainLengthString
         {
-            get { return string.Format("{0:n0}", MaximumChange); }
+            get { return string.Format("{0:n0}", MaximumChainLength); }
         }
         public bool IsDuplicateIndexKey { get; set; }        
     }

@@ -108,7 +108,7 @@ namespace GarsaTec.Tests
             Assert.Equal(
                 new[] { "PK_Customers 1024 256 25 2 5", "IX_Customers_Email 2048 1536 75 1 3" },
                 _model.CalculateTableIndexHashStatistics(host, database, customers).Select(i =>
-                    string.Format("{0} {1} {2} {3} {4} {5}", i.Index, i.TotalBucketSize, i.EmptyBucketSize, i.EmptyBucketPercent, i.AverageChange, i.MaximumChange)));
+                    string.Format("{0} {1} {2} {3} {4} {5}", i.Index, i.TotalBucketSize, i.EmptyBucketSize, i.EmptyBucketPercent, i.AverageChainLength, i.MaximumChainLength)));
 
             Assert.Equal(
                 new[] { "PK_Customers 120 0 1000 1200", "IX_Customers_Email 45 1 300 350", "IX_Customers_Name 80 2 640 700" },
