@@ -19,9 +19,9 @@ namespace GarsaTec.Models
     {
         #region Properties
 
-        public event ConnectEventHandler OnConneting;
+        public event ConnectEventHandler OnConnecting;
 
-        public event ConnectionCompleteEventHandler OnConnetionComplete;
+        public event ConnectionCompleteEventHandler OnConnectionComplete;
 
         #endregion Properties
 
@@ -95,7 +95,7 @@ namespace GarsaTec.Models
             bool result = false;
             try
             {
-                OnConneting?.Invoke();
+                OnConnecting?.Invoke();
 
                 // An empty user name or password returns false without contacting the server. A
                 // null value passes this check.
@@ -116,8 +116,8 @@ namespace GarsaTec.Models
                     // With Windows authentication the server ignores the user name and password,
                     // but the check above still requires both to be non-empty.
                     csb.IntegratedSecurity = authType == AuthenticationType.Windows;
-                    string connetionString = csb.ToString();
-                    using (SqlConnection connection = new SqlConnection(connetionString))
+                    string connectionString = csb.ToString();
+                    using (SqlConnection connection = new SqlConnection(connectionString))
                     {
                         // The connection is opened and closed at once because only a successful
                         // login matters here. A failure leaves through the catch blocks, and
@@ -161,7 +161,7 @@ namespace GarsaTec.Models
             {
                 //Trigger the event
 
-                if (OnConnetionComplete != null)
+                if (OnConnectionComplete != null)
                 {
                     ConnectionInfo info = null;
                     if (result) //If connected
@@ -180,7 +180,7 @@ namespace GarsaTec.Models
                     // Listeners get a result for every attempt, including blank input and failed
                     // logins, because this runs in the finally block. ConnectionParameters stays
                     // null unless the login succeeded.
-                    OnConnetionComplete(new HostInformation { HostName = hostName, ConnectionParameters = info, Status = result ? ConnectionStatus.Connected : ConnectionStatus.Failed });
+                    OnConnectionComplete(new HostInformation { HostName = hostName, ConnectionParameters = info, Status = result ? ConnectionStatus.Connected : ConnectionStatus.Failed });
                 }
             }
             return result;
@@ -204,7 +204,7 @@ namespace GarsaTec.Models
             try
             {
                 //Trigger an event
-                OnConneting?.Invoke();
+                OnConnecting?.Invoke();
 
                 // A blank host returns false without connecting, and the completion event still
                 // reports Fail.
@@ -222,8 +222,8 @@ namespace GarsaTec.Models
                     // When authType is not Windows, no credentials are set, so the login is
                     // attempted with no user name or password.
                     csb.IntegratedSecurity = authType == AuthenticationType.Windows;
-                    string connetionString = csb.ToString();
-                    using (SqlConnection connection = new SqlConnection(connetionString))
+                    string connectionString = csb.ToString();
+                    using (SqlConnection connection = new SqlConnection(connectionString))
                     {
                         //Check for the connection
                         connection.Open();
@@ -260,7 +260,7 @@ namespace GarsaTec.Models
             finally
             {
                 //Call the Event ,If the handler is registered
-                if (OnConnetionComplete != null)
+                if (OnConnectionComplete != null)
                 {
                     ConnectionInfo info = null;
                     if (result) //If connected
@@ -273,7 +273,7 @@ namespace GarsaTec.Models
                             ServerName = hostName
                         };
                     }
-                    OnConnetionComplete(new HostInformation { HostName = hostName, ConnectionParameters = info, Status = result ? ConnectionStatus.Connected : ConnectionStatus.Failed });
+                    OnConnectionComplete(new HostInformation { HostName = hostName, ConnectionParameters = info, Status = result ? ConnectionStatus.Connected : ConnectionStatus.Failed });
                 }
             }
             return result;

@@ -72,8 +72,8 @@ namespace GarsaTec.ViewModels
         {
             _dashboardModel = MelretroAppContainer.ResolveInstance(typeof(IDashboardModel)) as IDashboardModel;
             _connectToServerModel = MelretroAppContainer.ResolveInstance(typeof(IConnectToServerModel)) as IConnectToServerModel;
-            _connectToServerModel.OnConneting += OnConnecting;
-            _connectToServerModel.OnConnetionComplete += OnConnectionComplete;
+            _connectToServerModel.OnConnecting += OnConnecting;
+            _connectToServerModel.OnConnectionComplete += OnConnectionComplete;
             _log = MelretroAppContainer.ResolveInstance(typeof(Logger)) as Logger;
         }
 

@@ -21,20 +21,20 @@ namespace GarsaTec.Tests
         }
 
         /// <summary>
-        /// Runs the connect and returns what it reported to OnConnetionComplete.
+        /// Runs the connect and returns what it reported to OnConnectionComplete.
         /// </summary>
         private HostInformation ReportOf(Action connect)
         {
             HostInformation reported = null;
             ConnectionCompleteEventHandler handler = info => reported = info;
-            _model.OnConnetionComplete += handler;
+            _model.OnConnectionComplete += handler;
             try
             {
                 connect();
             }
             finally
             {
-                _model.OnConnetionComplete -= handler;
+                _model.OnConnectionComplete -= handler;
             }
             return reported;
         }

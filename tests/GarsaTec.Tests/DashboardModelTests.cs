@@ -34,14 +34,14 @@ namespace GarsaTec.Tests
         {
             HostInformation reported = null;
             ConnectionCompleteEventHandler handler = info => reported = info;
-            _connectModel.OnConnetionComplete += handler;
+            _connectModel.OnConnectionComplete += handler;
             try
             {
                 _connectModel.Connect("memcheck", "M3mCheck!", hostName, AuthenticationType.SQLServer);
             }
             finally
             {
-                _connectModel.OnConnetionComplete -= handler;
+                _connectModel.OnConnectionComplete -= handler;
             }
             return reported.ConnectionParameters;
         }

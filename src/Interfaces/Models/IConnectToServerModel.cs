@@ -12,8 +12,8 @@ namespace GarsaTec.Interfaces.Models
     /// </summary>
     public interface IConnectToServerModel
     {
-        event ConnectEventHandler OnConneting;
-        event ConnectionCompleteEventHandler OnConnetionComplete;
+        event ConnectEventHandler OnConnecting;
+        event ConnectionCompleteEventHandler OnConnectionComplete;
 
         List<string> PullHostNames();
 
