@@ -122,8 +122,7 @@ namespace GarsaTec
         /// </summary>
         public string MaximizeWindow(bool isRestore)
         {
-            string imagePath = this.ChangeWindowState();
-            return imagePath;
+            return this.ChangeWindowState();
         }
 
         public void ExitWindow()

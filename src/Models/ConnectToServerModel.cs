@@ -196,10 +196,9 @@ namespace GarsaTec.Models
         {
             bool result = false;
 
-            string host = string.Empty;
             // The caller's hostName is kept unchanged for messages and events. Only the copy is
             // cut at the first space before connecting.
-            host = hostName;
+            string host = hostName;
 
             try
             {

@@ -23,8 +23,7 @@ namespace GarsaTec.Models
         public ObservableCollection<Database> PopulateDatabases(ConnectionInfo hostInfo)
         {
             ObservableCollection<Database> databaseList = new ObservableCollection<Database>();
-            string serverName = string.Empty;
-            serverName = hostInfo.ServerName;
+            string serverName = hostInfo.ServerName;
             try
             {
                 SqlConnectionStringBuilder connection = new SqlConnectionStringBuilder();
@@ -50,7 +49,6 @@ namespace GarsaTec.Models
                     dbConnection.Open();
                     DataTable databases = dbConnection.GetSchema("Databases");
                     dbConnection.Close();
-                    var state = dbConnection.State;
 
                     #region Get Database State using T-SQL
 
@@ -98,11 +96,11 @@ namespace GarsaTec.Models
                 }
                 if (!string.IsNullOrEmpty(hostInfo.UserName))
                 {
-                    DatabaseException dbException = new DatabaseException(string.Format("Failed to Populate Database List for HostName:{0} Username:{1} AuthenticationType:{2}", hostInfo.ServerName, hostInfo.UserName, hostInfo.AuthType), err);
+                    new DatabaseException(string.Format("Failed to Populate Database List for HostName:{0} Username:{1} AuthenticationType:{2}", hostInfo.ServerName, hostInfo.UserName, hostInfo.AuthType), err);
                 }
                 else
                 {
-                    DatabaseException dbException = new DatabaseException(string.Format("Failed to Populate Database List for HostName:{0} AuthenticationType:{1}", hostInfo.ServerName, hostInfo.AuthType), err);
+                    new DatabaseException(string.Format("Failed to Populate Database List for HostName:{0} AuthenticationType:{1}", hostInfo.ServerName, hostInfo.AuthType), err);
                 }
             }
             return databaseList;
@@ -157,7 +155,7 @@ namespace GarsaTec.Models
                             {
                                 throw new DatabaseException(err.Message);
                             }
-                            DatabaseException dbException = new DatabaseException(string.Format("Failed to Check Optimized status for Table in listed Database."), err);
+                            new DatabaseException(string.Format("Failed to Check Optimized status for Table in listed Database."), err);
                         }
                         finally
                         {
@@ -175,7 +173,7 @@ namespace GarsaTec.Models
                     throw;
                 }
                 IsTableOptimized = false;
-                DatabaseException dbException = new DatabaseException(string.Format("Failed to Check Optimized status for Table in listed Database."), err);
+                new DatabaseException(string.Format("Failed to Check Optimized status for Table in listed Database."), err);
             }
             return IsTableOptimized;
         }
@@ -211,7 +209,7 @@ namespace GarsaTec.Models
             }
             catch (Exception err)
             {
-                DatabaseException dbException = new DatabaseException(err.Message, err);
+                new DatabaseException(err.Message, err);
             }
             return dbState;
         }
@@ -226,9 +224,8 @@ namespace GarsaTec.Models
         public string CalculateTotalMemoryConsumption(ConnectionInfo hostInfo, Database dbInstance)
         {
             string tableMemoryAllocatedSizeQuery = string.Empty;
-            string serverName = string.Empty;
+            string serverName = hostInfo.ServerName;
             string totalMemAllocated = string.Empty;
-            serverName = hostInfo.ServerName;
             try
             {
                 if (dbInstance.IsOptimized == true)
@@ -275,8 +272,7 @@ namespace GarsaTec.Models
                                 {
                                     while (reader.Read())
                                     {
-                                        var memAllocatedMB = reader.GetSqlValue(0);
-                                        memAllocatedMB = memAllocatedMB.ToDouble();
+                                        var memAllocatedMB = reader.GetSqlValue(0).ToDouble();
                                         // The number is formatted with thousands separators here.
                                         // The string is then passed through a second Format that
                                         // appends " MB"; because the value is already a string,
@@ -313,8 +309,7 @@ namespace GarsaTec.Models
         {
             ObservableCollection<Table> result = new ObservableCollection<Table>();
             Table systemTable = new Table();
-            string serverName = string.Empty;
-            serverName = hostInfo.ServerName;
+            string serverName = hostInfo.ServerName;
 
             try
             {
@@ -424,8 +419,7 @@ namespace GarsaTec.Models
         public ObservableCollection<TableHashIndex> CalculateTableIndexHashStatistics(ConnectionInfo hostInfo, Database dbInstance, Table tableInstance)
         {
             ObservableCollection<TableHashIndex> result = new ObservableCollection<TableHashIndex>();
-            string serverName = string.Empty;
-            serverName = hostInfo.ServerName;
+            string serverName = hostInfo.ServerName;
 
             try
             {
@@ -534,8 +528,7 @@ namespace GarsaTec.Models
         public ObservableCollection<TableIndex> CalculateTableIndexStatistics(ConnectionInfo hostInfo, Database dbInstance, Table tableInstance)
         {
             ObservableCollection<TableIndex> result = new ObservableCollection<TableIndex>();
-            string serverName = string.Empty;
-            serverName = hostInfo.ServerName;
+            string serverName = hostInfo.ServerName;
 
             try
             {
@@ -634,10 +627,9 @@ namespace GarsaTec.Models
         public DatabaseMemoryOptimized CalculateDatabaseMemoryOptimization(ConnectionInfo hostInfo, Database dbInstance)
         {
             DatabaseMemoryOptimized result = new DatabaseMemoryOptimized();
-            string serverName = string.Empty;
+            string serverName = hostInfo.ServerName;
             double tableAllocated = 0.00;
             double indexesAllocated = 0.00;
-            serverName = hostInfo.ServerName;
 
             try
             {
@@ -746,19 +738,17 @@ namespace GarsaTec.Models
         public ServerMemoryUsage CalculateServerMemoryUsage(ConnectionInfo hostInfo, Database dbInstance, DatabaseMemoryOptimized databaseMemoryOptimized)
         {
             ServerMemoryUsage instance = new ServerMemoryUsage();
-            string serverName = string.Empty;
-            serverName = hostInfo.ServerName;
+            string serverName = hostInfo.ServerName;
 
             try
             {
                 if (dbInstance.IsOptimized == true)
                 {
-                    DatabaseMemoryOptimized data = databaseMemoryOptimized;
                     // The three space fields are strings formatted with "{0:n}", and they are
                     // parsed back using the current culture. A null field counts as 0. If any
                     // field holds a non-numeric string, the conversion throws, and instance is
                     // returned unfilled.
-                    double memoryOptimizedObjects = Convert.ToDouble(data.OptimizedSystemObjectsSpace) + Convert.ToDouble(data.OptimizedTableSpace) + Convert.ToDouble(data.OptimizedIndexSpace);
+                    double memoryOptimizedObjects = Convert.ToDouble(databaseMemoryOptimized.OptimizedSystemObjectsSpace) + Convert.ToDouble(databaseMemoryOptimized.OptimizedTableSpace) + Convert.ToDouble(databaseMemoryOptimized.OptimizedIndexSpace);
                     instance.MemoryOptimizedObjects = string.Format("{0:n}", memoryOptimizedObjects);
 
                     SqlConnectionStringBuilder connection = new SqlConnectionStringBuilder();

@@ -204,7 +204,7 @@ namespace GarsaTec.Models
             string lastCheckedDate = Utility.ReadFromConfig(key);
 
             // A first run means no date has been stored for this key yet.
-            isFirstRun = string.IsNullOrEmpty(lastCheckedDate) ? true : false;
+            isFirstRun = string.IsNullOrEmpty(lastCheckedDate);
 
             if ((string.IsNullOrEmpty(lastCheckedDate)) || value.Date != Convert.ToDateTime(lastCheckedDate).Date)
             {
